@@ -803,9 +803,8 @@ namespace VisualTeefy
             if (dlg.Folders.Length < 1)
                 return;
 
-            // FindString matches by prefix, so a path that starts an existing entry reuses that
-            // entry.
-            int nIndex = CbLookIn.FindString(dlg.Folders);
+            // An entry is reused only when it holds exactly the chosen folders.
+            int nIndex = CbLookIn.FindStringExact(dlg.Folders);
             if (nIndex < 0)
             {
                 nIndex = CbLookIn.Items.Add(dlg.Folders);
@@ -1205,10 +1204,7 @@ namespace VisualTeefy
                 compilerTool.PreprocessorDefinitions = compilerTool.PreprocessorDefinitions.Replace(";UNICODE", "");
                 compilerTool.PreprocessorDefinitions = compilerTool.PreprocessorDefinitions.Replace(";_UNICODE", "");
                 compilerTool.PreprocessorDefinitions = compilerTool.PreprocessorDefinitions.Replace(";AD_UNICODE", "");
-                // This pattern carries semicolons on both sides, so it only matches the define
-                // when it sits between two empty entries. Any other copy of
-                // _CRT_SECURE_NO_DEPRECATE survives this step.
-                compilerTool.PreprocessorDefinitions = compilerTool.PreprocessorDefinitions.Replace(";;_CRT_SECURE_NO_DEPRECATE;", "");
+                compilerTool.PreprocessorDefinitions = compilerTool.PreprocessorDefinitions.Replace(";_CRT_SECURE_NO_DEPRECATE", "");
 
                 // add unicode defs if not already there
                 if (compilerTool.PreprocessorDefinitions.IndexOf("UNICODE") == -1)
@@ -1222,9 +1218,8 @@ namespace VisualTeefy
                 if (!bufferOverrun)
                     compilerTool.PreprocessorDefinitions += ";_CRT_SECURE_NO_DEPRECATE";
 
-                // This removes the text MBCS wherever it appears, including inside longer names.
-                // Any surrounding underscore or semicolon is left behind.
-                compilerTool.PreprocessorDefinitions = compilerTool.PreprocessorDefinitions.Replace("MBCS", "");
+                // This removes the _MBCS define. The semicolon around it is left behind.
+                compilerTool.PreprocessorDefinitions = compilerTool.PreprocessorDefinitions.Replace("_MBCS", "");
                 // String.Replace does not rescan its own output, so one pass turns ";;;" into
                 // ";;". The second pass then gives ";". Runs longer than three semicolons can
                 // still leave doubles.
