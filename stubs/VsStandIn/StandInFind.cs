@@ -123,8 +123,8 @@ namespace VsStandIn
             }
             else if (Target == vsFindTarget.vsFindTargetCurrentProject)
             {
-                if (mDte.TheSolution.Projects.Count > 0)
-                    files.AddRange(mDte.TheSolution.Projects[0].Files());
+                if (mDte.TheSolution.Count > 0)
+                    files.AddRange(mDte.TheSolution.ProjectList[0].Files());
             }
             else if (Target == vsFindTarget.vsFindTargetFiles)
             {
@@ -138,7 +138,7 @@ namespace VsStandIn
             else
             {
                 if (Target == vsFindTarget.vsFindTargetSolution)
-                    files.AddRange(mDte.TheSolution.Projects.SelectMany(p => p.Files()));
+                    files.AddRange(mDte.TheSolution.ProjectList.SelectMany(p => p.Files()));
                 files.AddRange(mDte.OpenDocuments.Select(d => d.FullName));
             }
             return files.Distinct();

@@ -16,19 +16,20 @@ namespace VsStandIn
     /// </summary>
     public class StandInSolution
     {
-        public List<StandInProject> Projects = new List<StandInProject>();
+        public List<StandInProject> ProjectList = new List<StandInProject>();
 
-        public int Count { get { return Projects.Count; } }
+        public StandInSolution Projects { get { return this; } }
+        public int Count { get { return ProjectList.Count; } }
 
         public IEnumerator GetEnumerator()
         {
-            return Projects.Select(p => StandInProxy.For<Project>(p)).GetEnumerator();
+            return ProjectList.Select(p => StandInProxy.For<Project>(p)).GetEnumerator();
         }
 
         public StandInProject AddFromFile(string sPath, bool bExclusive)
         {
             StandInProject project = new StandInProject(Path.GetFullPath(sPath));
-            Projects.Add(project);
+            ProjectList.Add(project);
             return project;
         }
     }
@@ -41,7 +42,7 @@ namespace VsStandIn
         {
             FullName = sFullName;
             if (Path.GetExtension(sFullName).ToLower() == ".vcproj")
-                mVcProject = new StandInVcElement(this, XDocument.Load(sFullName).Root);
+                mVcProject = new StandInVcElement(this, XDocument.Load(sFullName, LoadOptions.PreserveWhitespace).Root);
         }
 
         public string FullName { get; private set; }
@@ -62,7 +63,7 @@ namespace VsStandIn
 
         public void Save()
         {
-            mVcProject.Element.Document.Save(FullName);
+            mVcProject.Element.Document.Save(FullName, SaveOptions.DisableFormatting);
         }
     }
 
@@ -84,12 +85,12 @@ namespace VsStandIn
 
         public object Configurations
         {
-            get { return new StandInVcCollection(mProject, Element.Descendants("Configuration"), typeof(VCConfiguration)); }
+            get { return StandInProxy.For<IVCCollection>(new StandInVcCollection(mProject, Element.Descendants("Configuration"), typeof(VCConfiguration))); }
         }
 
         public object Tools
         {
-            get { return new StandInVcCollection(mProject, Element.Elements("Tool"), null); }
+            get { return StandInProxy.For<IVCCollection>(new StandInVcCollection(mProject, Element.Elements("Tool"), null)); }
         }
 
         public object Platform
