@@ -67,9 +67,7 @@ namespace VsStandIn
             set
             {
                 int nTop = Top;
-                Content = Content.Substring(0, nTop) + value + Content.Substring(Bottom);
-                Saved = false;
-                mDte.Edited();
+                Splice(nTop, Bottom, value);
                 Select(nTop + value.Length, nTop + value.Length);
             }
         }
@@ -134,11 +132,18 @@ namespace VsStandIn
                 Text = sText;
                 return;
             }
-            int nTop = Top;
-            Content = Content.Substring(0, nTop) + sText + Content.Substring(nTop);
+            Splice(Top, Top, sText);
+            Select(Anchor + sText.Length, Active + sText.Length);
+        }
+
+        /// <summary>
+        /// Puts sText in place of the text from nFrom to nTo; the document is then unsaved.
+        /// </summary>
+        private void Splice(int nFrom, int nTo, string sText)
+        {
+            Content = Content.Substring(0, nFrom) + sText + Content.Substring(nTo);
             Saved = false;
             mDte.Edited();
-            Select(Anchor + sText.Length, Active + sText.Length);
         }
 
         public void Collapse()
