@@ -195,11 +195,11 @@ namespace VisualTeefy
 		  int nVK_ESC = 0;
 		  try
 		  {
-			  nVK_ESC = GetAsyncKeyState(27);
+			  nVK_ESC = GetAsyncKeyState(27) & 0x8000;
 		  }
 		  catch ( System.Exception ){}
-      // The loop keeps searching while the match must be skipped; a nonzero Escape state read once
-      // before the loop stops it from running at all.
+      // The loop keeps searching while the match must be skipped; Escape held down, read once
+      // before the loop, stops it from running at all.
       while ( nVK_ESC == 0 )
       {
         TextSelection sel = null;
@@ -225,6 +225,7 @@ namespace VisualTeefy
         catch ( System.Exception )
         {
           // User probably requested a cancel during a lengthy find...quit searching.
+          oOldFindSettings.Restore();
           return vsFindResult.vsFindResultError;
         }
 
@@ -234,7 +235,10 @@ namespace VisualTeefy
           break;
 
         if ( sel == null )		// no selection, but we obviously found something...hmmmmm...!!!
+        {
+          oOldFindSettings.Restore();
           return vsFindResult.vsFindResultError;
+        }
 
         bool bIsLiteral = IsLiteral( sel.Text );
 
@@ -272,7 +276,7 @@ namespace VisualTeefy
 							int nStartLine = sel.TopPoint.Line;
 							int nStartColumn = sel.TopPoint.DisplayColumn;
 							sel.MoveTo( nStartLine, nStartColumn, false );
-							sel.MoveToLineAndOffset (nStartLine, nStartColumn+z+1, true);
+							sel.MoveToLineAndOffset (nStartLine, sel.TopPoint.LineCharOffset+z+1, true);
 
 							break;
 						}

@@ -582,6 +582,7 @@ namespace VisualTeefy
                 appKey.SetValue("TopMost", this.mOptionsDialog.KeepOnTop ? 1 : 0);
                 appKey.SetValue("ExcludeKeywords", this.mOptionsDialog.ExcludeKeywords);
                 appKey.SetValue("Comment", this.CbComments.SelectedIndex);
+                appKey.Close();
             }
             catch (Exception e)
             {
@@ -631,6 +632,7 @@ namespace VisualTeefy
                 // reachable through this context menu.
                 if (bAdvanced)
                     this.ContextMenu = this.DlgContextMenu;
+                appKey.Close();
             }
             catch (Exception e)
             {
@@ -872,7 +874,17 @@ namespace VisualTeefy
             // first go through the sub-dirs
             //
 
-            DirectoryInfo[] dirs = dirInfo.GetDirectories();
+            DirectoryInfo[] dirs;
+            try
+            {
+                dirs = dirInfo.GetDirectories();
+            }
+            catch (UnauthorizedAccessException)
+            {
+                // a folder that can't be read is skipped, as ReplaceAllInFile skips a bad file
+                mbConfirmReplaceAll = bConfirmFlag;
+                return;
+            }
             foreach (DirectoryInfo dir in dirs)
             {
                 ReplaceAllInDir(dir.FullName, nFlag);
