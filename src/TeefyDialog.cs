@@ -974,8 +974,8 @@ namespace VisualTeefy
 
         /// <summary>
         /// A semicolon-separated list is split and each entry handled by a recursive call. A single
-        /// folder is then walked subfolders first. Missing folders are skipped silently. An empty
-        /// or blank list adds nothing.
+        /// folder is then walked subfolders first. Missing or unreadable folders are skipped
+        /// silently. An empty or blank list adds nothing.
         /// </summary>
         private void GetFiles(string sDirs, string sFileSpec, bool bRecursive, ArrayList fileInfoArray)
         {
@@ -1000,7 +1000,16 @@ namespace VisualTeefy
                 return;
 
             // recurse into the sub-dirs
-            DirectoryInfo[] dirs = dirInfo.GetDirectories();
+            DirectoryInfo[] dirs;
+            try
+            {
+                dirs = dirInfo.GetDirectories();
+            }
+            catch (UnauthorizedAccessException)
+            {
+                // a folder that can't be read is skipped like a missing one
+                return;
+            }
             foreach (DirectoryInfo dir in dirs)
             {
                 this.GetFiles(dir.FullName, sFileSpec, bRecursive, fileInfoArray);
