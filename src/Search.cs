@@ -22,7 +22,7 @@ namespace VisualTeefy
     private SearchData.SearchScope mSearchScope;
     private bool mbBackwards;
     private vsFindTarget mnTarget;
-    private string mnSearchPath;
+    private string msSearchPath;
     private bool mbSkipComments;
     private string msFoundString;
     private bool mbManual;
@@ -61,12 +61,12 @@ namespace VisualTeefy
 
     public string SearchPath
     {
-	    get { return mnSearchPath; }
+	    get { return msSearchPath; }
 	    set
 	    {
-		    if ( mnSearchPath != value )
+		    if ( msSearchPath != value )
 			    Reset();
-		    mnSearchPath = value;
+		    msSearchPath = value;
 	    }
     }
 
@@ -131,10 +131,10 @@ namespace VisualTeefy
       else
       {
 			  UndoContext oUndoContext = VisualTeefyApp.DTEApplication.UndoContext;
-			  bool bOpenedUndoContext = oUndoContext.IsOpen;
+			  bool bUndoContextWasOpen = oUndoContext.IsOpen;
 
 			  // begin an action from the action class, do the replacement
-			  if (!bOpenedUndoContext)
+			  if (!bUndoContextWasOpen)
 				  oUndoContext.Open("DontKnowWhatToPass", false);
 
         if ( nAction == FindAction.Replace || nAction == FindAction.ReplaceAndFind )
@@ -144,7 +144,7 @@ namespace VisualTeefy
 
 			  // close the multi-replacement action...that'll show in the macro recorder/visual
 			  // studio undo buffer as a single function call
-			  if( !bOpenedUndoContext )
+			  if( !bUndoContextWasOpen )
 			    oUndoContext.Close();
       }
 
@@ -182,20 +182,20 @@ namespace VisualTeefy
       // The direction is read on every call so a backwards search walks up the document; it is not
       // reset by Scope, Target or SearchPath.
       oFind.Backwards = mbBackwards;
-      oFind.Target = (vsFindTarget)mnTarget;
+      oFind.Target = mnTarget;
 			oFind.FilesOfType = FilesOfType;
       if ( mnTarget == vsFindTarget.vsFindTargetFiles )
-        oFind.SearchPath = mnSearchPath;
+        oFind.SearchPath = msSearchPath;
 
       Selection oOriginalSelection = Selection.Current();
-      Selection oSelButBeforeCur = null;
+      Selection oFirstSkippedSel = null;
       int nLoopCount = 0;
-      bool bSkipBottomToTopCheck = false;
+      bool bLeftFirstLine = false;
       vsFindResult nFindResult = vsFindResult.vsFindResultError;
 		  int nVK_ESC = 0;
 		  try
 		  {
-			  nVK_ESC = GetAsyncKeyState(27) & 0x8000;
+			  nVK_ESC = GetAsyncKeyState((int)Keys.Escape) & 0x8000;
 		  }
 		  catch ( System.Exception ){}
       // The loop keeps searching while the match must be skipped; Escape held down, read once
@@ -250,7 +250,7 @@ namespace VisualTeefy
 					// An escaped quote counts only when preceded by an even number of backslashes,
 					// e.g. \\" closes a string but \" does not.
 					char cMatch = (sPossibleLit.Length > 0) ? sPossibleLit[0] : '"';
-					int nTAQCount = 0;
+					int nQuoteCount = 0;
 					for ( int z = 0; z < sPossibleLit.Length; z++ )
 					{
 						if ( sPossibleLit[z] == cMatch )
@@ -262,14 +262,14 @@ namespace VisualTeefy
 									break;
 								zCount++;
 							}
-							// Only include an escape char in the string count for TAQ's that aren't escaped
+							// Only include an escape char in the string count for quotes that aren't escaped
 							if ( (zCount % 2) == 0 )
-								nTAQCount++;
+								nQuoteCount++;
 						}
 
 						// Two unescaped quotes before the end mean the match spans more than one
 						// literal, so the selection is cut back to the first one.
-						if ( nTAQCount == 2 && z != sPossibleLit.Length-1 )
+						if ( nQuoteCount == 2 && z != sPossibleLit.Length-1 )
 						{
 							// found the end of the string before the edit point. Move the edit point
 							// so the find only looks for quotes within the literal.
@@ -284,13 +284,13 @@ namespace VisualTeefy
 
 					// if the end of the string wasn't found within the selection, we have to look for
 					// it on the next line.
-					if ( nTAQCount < 2 )
+					if ( nQuoteCount < 2 )
 					{
 						EditPoint edTop = sel.BottomPoint.CreateEditPoint();
 						EditPoint edBottom = sel.BottomPoint.CreateEditPoint();
 						edBottom.EndOfLine();
 						string sSearch = edTop.GetText (edBottom);
-						int nTAQIndex = -1;
+						int nQuoteIndex = -1;
 						for ( int z = 0; z < sSearch.Length; z++ )
 						{
 							if ( sSearch[z] == cMatch )
@@ -302,27 +302,24 @@ namespace VisualTeefy
 										break;
 									zCount++;
 								}
-								// Only include an escape char in the string count for TAQ's that aren't escaped
+								// Only include an escape char in the string count for quotes that aren't escaped
 								if ( (zCount % 2) == 0 )
 								{
-									nTAQIndex = z;
+									nQuoteIndex = z;
 									break;
 								}
 							}
 						}
-						if ( nTAQIndex >= 0 )
+						if ( nQuoteIndex >= 0 )
 						{
-							sel.MoveToLineAndOffset(sel.BottomPoint.Line, sel.BottomPoint.LineCharOffset + nTAQIndex + 1, true);
+							sel.MoveToLineAndOffset(sel.BottomPoint.Line, sel.BottomPoint.LineCharOffset + nQuoteIndex + 1, true);
 						}
 					}
 				}
 
-        Selection oOrigSel = Selection.Current();     // selection on the find string
-        string sFindWhat = sel.Text;
+        Selection oMatchSel = Selection.Current();     // selection on the find string
         int nTopLine = sel.TopPoint.Line;
         int nTopColumn = sel.TopPoint.DisplayColumn;
-        int nBotLine = sel.BottomPoint.Line;
-        int nBotColumn = sel.BottomPoint.DisplayColumn;
         bool bFound = false;
 
 		    if ( oActiveWnd.Selection != null )
@@ -352,7 +349,7 @@ namespace VisualTeefy
 						  bFound = IsInBlockComment();
 					  }
 				  }
-				  oOrigSel.Restore();
+				  oMatchSel.Restore();
         }
 
 		    // check for strings...don't want to translate #include/import/using
@@ -423,7 +420,7 @@ namespace VisualTeefy
 						    }
 					    }
 				    }
-				    oOrigSel.Restore();
+				    oMatchSel.Restore();
 			    }
 		    }
 
@@ -442,7 +439,7 @@ namespace VisualTeefy
 				      if ( sLine.IndexOf("THIS_FILE[]") >= 0 && sLine.IndexOf("__FILE__") >= 0 )
 					      bFound = true;
 			      }
-			      oOrigSel.Restore();
+			      oMatchSel.Restore();
 		      }
         }
 
@@ -461,7 +458,7 @@ namespace VisualTeefy
 					    bFound = true;
 				    }
 			    }
-			    oOrigSel.Restore();
+			    oMatchSel.Restore();
 		    }
 
         if ( !bFound )
@@ -498,17 +495,17 @@ namespace VisualTeefy
         {
           // Meeting the same match twice, or returning to the first line after leaving it, means
           // the search wrapped, so the original selection is restored and NotFound is returned.
-          if ( (oSelButBeforeCur != null && oSelButBeforeCur.Compare(oOrigSel))
-            || (bSkipBottomToTopCheck && oSelButBeforeCur.TopLine == oOrigSel.TopLine ) )
+          if ( (oFirstSkippedSel != null && oFirstSkippedSel.Compare(oMatchSel))
+            || (bLeftFirstLine && oFirstSkippedSel.TopLine == oMatchSel.TopLine ) )
           {
             oOriginalSelection.Restore();
             nFindResult = vsFindResult.vsFindResultNotFound;
             break;
           }
-          if ( oSelButBeforeCur == null )
-            oSelButBeforeCur = oOrigSel.Clone();
-          else if ( oSelButBeforeCur.TopLine != oOrigSel.TopLine )
-            bSkipBottomToTopCheck = true;
+          if ( oFirstSkippedSel == null )
+            oFirstSkippedSel = oMatchSel.Clone();
+          else if ( oFirstSkippedSel.TopLine != oMatchSel.TopLine )
+            bLeftFirstLine = true;
 
           // Caps the loop at about 3000 skipped matches to guard against endless wrap-around.
           if ( nLoopCount++ > 3000 )
@@ -522,7 +519,7 @@ namespace VisualTeefy
         else
         {
           // hmm...match if we are not supposed to translate
-          oOrigSel.Restore();
+          oMatchSel.Restore();
           break;
         }
       }
@@ -672,8 +669,6 @@ namespace VisualTeefy
 			int nLen = sText.Length;
 			int nActDispCol = 0;
 
-			int nCurrTabSize = nTabSize;
-
 			for ( int i = 0; i < nLen; i++ )
 			{
 				if ( nDisplayCol-1 == nActDispCol )
@@ -683,8 +678,7 @@ namespace VisualTeefy
 				{
 					// Tabs advance to the next tab stop, e.g. from column 5 with size 4 they add
 					// 3.
-					int nTmp = nCurrTabSize - (nActDispCol % nCurrTabSize);
-					nActDispCol += nTmp;
+					nActDispCol += nTabSize - (nActDispCol % nTabSize);
 				}
 				else
 					nActDispCol++;
