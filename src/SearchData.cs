@@ -24,7 +24,7 @@ namespace VisualTeefy
         private string msVariablesToSearchHchar = null;
         private string msVariablesToSearchTchar = null;
         private string msExcludeKeywords = null;
-        private string mFilesOfType = null;
+        private string msFilesOfType = null;
         private string[] mExcludeKeywords = null;
 
         /// <summary>
@@ -114,11 +114,11 @@ namespace VisualTeefy
         {
             set
             {
-                mFilesOfType = value;
+                msFilesOfType = value;
             }
             get
             {
-                return mFilesOfType;
+                return msFilesOfType;
             }
         }
 

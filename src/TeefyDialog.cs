@@ -572,10 +572,10 @@ namespace VisualTeefy
                 Microsoft.Win32.RegistryKey appKey = key.CreateSubKey("Software\\Autodesk\\VisualTeefy");
 
                 // save the location of the window
-                string str1 = string.Format("{0},{1}",
-                                            this.Location.X,
-                                            this.Location.Y);
-                appKey.SetValue("TeefyDialog", str1);
+                string sLocation = string.Format("{0},{1}",
+                                                 this.Location.X,
+                                                 this.Location.Y);
+                appKey.SetValue("TeefyDialog", sLocation);
                 appKey.SetValue("FindWhat", this.CbFindWhat.SelectedIndex);
                 appKey.SetValue("Backwards", this.BtnSearchUp.Checked ? 1:0);
                 appKey.SetValue("SkipComments", this.mOptionsDialog.SkipComments ? 1 : 0);
@@ -602,10 +602,10 @@ namespace VisualTeefy
                     return;
 
                 // retrieve the location of the window
-                string str1 = (string)appKey.GetValue("TeefyDialog", "");
-                if (str1 != null && str1 != "")
+                string sLocation = (string)appKey.GetValue("TeefyDialog", "");
+                if (sLocation != null && sLocation != "")
                 {
-                    string[] coords = str1.Split(',');
+                    string[] coords = sLocation.Split(',');
                     // The position is stored as "X,Y", for example "120,80". Any other shape is
                     // ignored and the current location kept.
                     if (coords.Length == 2)
@@ -779,12 +779,11 @@ namespace VisualTeefy
             int nIndent = selection.CurrentColumn;
             
             selection.StartOfLine(vsStartOfLineOptions.vsStartOfLineOptionsFirstColumn, false);
-            string sIndent = "";
-            sIndent = sIndent.PadLeft(nIndent-1, ' ');
+            string sIndent = "".PadLeft(nIndent-1, ' ');
             string sInsert = sIndent + this.CbComments.Text + "\n";
             // The comment plus newline goes in at column 1, above the original line. The cursor is
             // then moved to the end of the line.
-            selection.Insert(sInsert, 16);
+            selection.Insert(sInsert, (int)vsInsertFlags.vsInsertFlagsInsertAtStart);
 
             selection.Collapse();
             selection.EndOfLine(false);
@@ -1166,10 +1165,10 @@ namespace VisualTeefy
 
                             // Tools are looked up by name. A configuration without the compiler or
                             // linker tool fails here and is skipped.
-                            VCCLCompilerTool compilerTool = (VCCLCompilerTool)vcToolCollection.Item((object)"VCCLCompilerTool");
+                            VCCLCompilerTool compilerTool = (VCCLCompilerTool)vcToolCollection.Item("VCCLCompilerTool");
                             this.FixCompilerSettings(compilerTool, bBufferCheck);
 
-                            VCLinkerTool linkerTool = (VCLinkerTool)vcToolCollection.Item((object)"VCLinkerTool");
+                            VCLinkerTool linkerTool = (VCLinkerTool)vcToolCollection.Item("VCLinkerTool");
                             this.FixLinkerSettings(linkerTool);
                         }
                         catch (Exception) { }
